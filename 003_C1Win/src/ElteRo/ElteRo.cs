@@ -88,7 +88,7 @@ namespace C1.Win.ElteRo
                 return false;
 
             // build a report with the copied fields
-            C1Report rpt = new C1Report();
+            C1.Win.C1Report.C1Report rpt = new C1.Win.C1Report.C1Report();
             foreach (Field field in _owner._selection)
             {
                 rpt.Fields.Add(field);
@@ -145,7 +145,7 @@ namespace C1.Win.ElteRo
                 return false;
 
             // parse report definition to get fields
-            C1Report tmp = new C1Report();
+            C1.Win.C1Report.C1Report tmp = new C1.Win.C1Report.C1Report();
             tmp.ReportDefinition = rdl;
             // A definition with no fields pastes nothing and saves no undo state.
             if (tmp.Fields.Count < 1)
@@ -438,6 +438,15 @@ namespace C1.Win.ElteRo
         internal int                _minorTicks;
 
         #endregion
+
+        internal Grid(ElteRo owner)
+        {
+            _owner = owner;
+            _visible = true;
+            SetUnits(GridUnitsEnum.Auto);
+            ColorMajor = Color.Black;
+            ColorMinor = Color.DimGray;
+        }
 
         #region ** properties
 
@@ -780,12 +789,12 @@ namespace C1.Win.ElteRo
             // is a right-edge resize, unless the point is on a header.
             if (x > cx - 2 && Math.Abs(x - cx) < EDGE_TOLERANCE)
             {
-                _code = _hdr ? HitCodeEnum.Header : HitCodeEnum.EdgeRight;
+                _code = _hdr ? HitCodeEnum.SectionHdr : HitCodeEnum.EdgeRight;
                 return;
             }
             if (x > cx)
             {
-                _code = _hdr ? HitCodeEnum.Header : HitCodeEnum.Right;
+                _code = _hdr ? HitCodeEnum.SectionHdr : HitCodeEnum.Empty;
                 return;
             }
 

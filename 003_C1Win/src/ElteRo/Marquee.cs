@@ -8,7 +8,7 @@ namespace C1.Win.ElteRo
     internal class Marquee
 	{
 		internal ElteRo _owner; // we need this to get a graphics object when drawing in ondraw
-		internal ArrayList _rects;
+		internal ArrayList _rects = new ArrayList();
 		internal Rectangle _bounds;
 
 		internal Rectangle Bounds

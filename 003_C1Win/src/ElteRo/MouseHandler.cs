@@ -468,7 +468,7 @@ namespace C1.Win.ElteRo
 			{
 				int y = Math.Min(ht.Y, rc.Bottom);
 				// The top edge cannot go above the top of the section the drag started in.
-				int top = _owner.SI(_htDown._sec)._rc.Y;
+				int top = _owner.SI(_htDown._sec)._rc.Y + _owner.ScrollPosition.Y;
 				if (y < top) y = top;
 
 				rc.Height = rc.Bottom - y;

@@ -208,6 +208,14 @@ namespace C1.Win.ElteRo
 			_locked = false;
 
 			_selection = new ArrayListChecked();
+
+			if (_sfDefault == null)
+			{
+				_sfDefault = new StringFormat(StringFormatFlags.NoWrap);
+				_sfDefault.LineAlignment = StringAlignment.Center;
+				_selHandle = new Bitmap(GetResourceStream("SelHandle.bmp"));
+				_selHandleRef = new Bitmap(GetResourceStream("SelHandleRef.bmp"));
+			}
 		}
 
 		/// <summary>
@@ -1523,7 +1531,7 @@ namespace C1.Win.ElteRo
 			f.RenderDesigner(e.Graphics, rc, text);
 
 			// draw frame if necessary
-			if (f.BorderStyle == BorderStyleEnum.Transparent)
+			if (f.BorderStyle == C1.Win.C1Report.BorderStyleEnum.Transparent)
 				e.Graphics.DrawRectangle(_penField, rc);
 
 			// dim hidden fields
