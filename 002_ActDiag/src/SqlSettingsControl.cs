@@ -38,8 +38,8 @@ namespace ActDiag
         {
             this.InitializeComponent();
             this.ڗ = formACTDiag;
-            this.textBox2.Text = ԇ.ה.GetString("ResetSQLPassword");
-            this.textBox3.Text = ԇ.ה.GetString("ExplainTcpPorts");
+            this.textBox2.Text = Globals.Resources.GetString("ResetSQLPassword");
+            this.textBox3.Text = Globals.Resources.GetString("ExplainTcpPorts");
             this.RefreshSettings();
         }
 
@@ -87,8 +87,8 @@ namespace ActDiag
 
         private void ResetPasswordButton_Click(object sender, EventArgs e)
         {
-            string caption = ԇ.ה.GetString("ResetSQLPassword");
-            if (MessageBox.Show(caption, ԇ.ה.GetString("ResetSQLPasswordText"), MessageBoxButtons.YesNo, MessageBoxIcon.Exclamation) == DialogResult.No)
+            string caption = Globals.Resources.GetString("ResetSQLPassword");
+            if (MessageBox.Show(caption, Globals.Resources.GetString("ResetSQLPasswordText"), MessageBoxButtons.YesNo, MessageBoxIcon.Exclamation) == DialogResult.No)
             {
                 return;
             }
@@ -109,7 +109,8 @@ namespace ActDiag
                 // Blocks the UI thread until the tool exits, so the success message and closing ڗ
                 // come only after the reset has finished.
                 process.WaitForExit();
-                MessageBox.Show(ԇ.ה.GetString("CompletedResetSQLPassword"), ԇ.ה.GetString("ResetSQLPasswordText"), MessageBoxButtons.OK, MessageBoxIcon.Asterisk);
+                MessageBox.Show(Globals.Resources.GetString("CompletedResetSQLPassword"), Globals.Resources.GetString("ResetSQLPasswordText"), MessageBoxButtons.OK, MessageBoxIcon.Asterisk);
+                this.OnCompleted(EventArgs.Empty);
                 this.ڗ.Close();
             }
             catch (Win32Exception exception)
@@ -117,17 +118,17 @@ namespace ActDiag
                 Console.WriteLine(exception.Message);
                 if (exception.NativeErrorCode == num)
                 {
-                    MessageBox.Show(exception.Message + ԇ.ה.GetString("SecurityCmdLnAppFileNotFound"));
+                    MessageBox.Show(exception.Message + Globals.Resources.GetString("SecurityCmdLnAppFileNotFound"));
                 }
                 else if (exception.NativeErrorCode == num2)
                 {
-                    MessageBox.Show(exception.Message + ԇ.ה.GetString("SecurityCmdLnAppFilePermissionDenied"), ԇ.ה.GetString("ResetSQLPasswordText"), MessageBoxButtons.OK, MessageBoxIcon.Hand);
+                    MessageBox.Show(exception.Message + Globals.Resources.GetString("SecurityCmdLnAppFilePermissionDenied"), Globals.Resources.GetString("ResetSQLPasswordText"), MessageBoxButtons.OK, MessageBoxIcon.Hand);
                 }
             }
             catch (Exception exception2)
             {
                 Console.WriteLine(exception2.Message);
-                MessageBox.Show(exception2.Message + ԇ.ה.GetString("ResetSQLPasswordError"), ԇ.ה.GetString("ResetSQLPasswordText"), MessageBoxButtons.OK, MessageBoxIcon.Hand);
+                MessageBox.Show(exception2.Message + Globals.Resources.GetString("ResetSQLPasswordError"), Globals.Resources.GetString("ResetSQLPasswordText"), MessageBoxButtons.OK, MessageBoxIcon.Hand);
             }
         }
 
@@ -139,29 +140,29 @@ namespace ActDiag
             this.textBox1.Text = this.GetTcpPort();
             if (this.IsTcpHidden())
             {
-                this.label5.Text = this.label3.Text = ԇ.ה.GetString("Yes");
+                this.label5.Text = this.label3.Text = Globals.Resources.GetString("Yes");
             }
             else
             {
-                this.label5.Text = this.label3.Text = ԇ.ה.GetString("No");
+                this.label5.Text = this.label3.Text = Globals.Resources.GetString("No");
             }
             if (this.HasServerProtocols())
             {
-                this.label6.Text = ԇ.ה.GetString("EnabledText");
+                this.label6.Text = Globals.Resources.GetString("EnabledText");
             }
             else
             {
-                this.label6.Text = ԇ.ה.GetString("DisabledText");
+                this.label6.Text = Globals.Resources.GetString("DisabledText");
             }
             string dynamicPorts = this.GetTcpDynamicPorts();
             // A null or empty TcpDynamicPorts value means the port is fixed; any text means
             // dynamic.
             if ((dynamicPorts == null) || (dynamicPorts == string.Empty))
             {
-                this.label3.Text = ԇ.ה.GetString("TcpPortIsStatic");
+                this.label3.Text = Globals.Resources.GetString("TcpPortIsStatic");
                 return;
             }
-            this.label3.Text = ԇ.ה.GetString("TcpPortIsDynamic");
+            this.label3.Text = Globals.Resources.GetString("TcpPortIsDynamic");
         }
 
         /// <summary>
@@ -228,8 +229,8 @@ namespace ActDiag
 
         private void ClientProtocolsButton_Click(object sender, EventArgs e)
         {
-            string caption = ԇ.ה.GetString("ConfigClientProtocolsText");
-            if (MessageBox.Show(caption, ԇ.ה.GetString("ConfigClientProtocols"), MessageBoxButtons.OKCancel, MessageBoxIcon.Exclamation) == DialogResult.Cancel)
+            string caption = Globals.Resources.GetString("ConfigClientProtocolsText");
+            if (MessageBox.Show(caption, Globals.Resources.GetString("ConfigClientProtocols"), MessageBoxButtons.OKCancel, MessageBoxIcon.Exclamation) == DialogResult.Cancel)
             {
                 return;
             }
@@ -252,13 +253,13 @@ namespace ActDiag
                 Console.WriteLine(exception.Message);
                 if (exception.NativeErrorCode == num)
                 {
-                    MessageBox.Show(exception.Message + ԇ.ה.GetString("SQLClientConfigCmdFileNotFound"));
+                    MessageBox.Show(exception.Message + Globals.Resources.GetString("SQLClientConfigCmdFileNotFound"));
                 }
                 else
                 {
                     if (exception.NativeErrorCode == num2)
                     {
-                        string text2 = exception.Message + ԇ.ה.GetString("SQLClientConfigCmdPermission");
+                        string text2 = exception.Message + Globals.Resources.GetString("SQLClientConfigCmdPermission");
                         MessageBox.Show(text2);
                     }
                     else
@@ -275,8 +276,8 @@ namespace ActDiag
 
         private void ServerProtocolsButton_Click(object sender, EventArgs e)
         {
-            string caption = ԇ.ה.GetString("ConfigSQLProtocolsText");
-            if (MessageBox.Show(caption, ԇ.ה.GetString("ConfigSQLProtocols"), MessageBoxButtons.OKCancel, MessageBoxIcon.Exclamation) == DialogResult.Cancel)
+            string caption = Globals.Resources.GetString("ConfigSQLProtocolsText");
+            if (MessageBox.Show(caption, Globals.Resources.GetString("ConfigSQLProtocols"), MessageBoxButtons.OKCancel, MessageBoxIcon.Exclamation) == DialogResult.Cancel)
             {
                 return;
             }
@@ -298,11 +299,11 @@ namespace ActDiag
                 Console.WriteLine(exception.Message);
                 if (exception.NativeErrorCode == num)
                 {
-                    MessageBox.Show(exception.Message + ԇ.ה.GetString("SQLConfigCmdFileNotFound"));
+                    MessageBox.Show(exception.Message + Globals.Resources.GetString("SQLConfigCmdFileNotFound"));
                 }
                 else if (exception.NativeErrorCode == num2)
                 {
-                    MessageBox.Show(exception.Message + ԇ.ה.GetString("SQLConfigCmdPermission"));
+                    MessageBox.Show(exception.Message + Globals.Resources.GetString("SQLConfigCmdPermission"));
                 }
                 else
                 {

@@ -1,4 +1,3 @@
-using DevComponents.DotNetBar;
 using System;
 using System.Collections;
 using System.ComponentModel;
@@ -31,7 +30,7 @@ namespace ActDiag
 
         private Button btnCancel;
 
-        internal static int CommandTimeoutSeconds = ԇ.cz;
+        internal static int CommandTimeoutSeconds = Globals.CommandTimeout;
 
         private Container components = null;
 
@@ -43,7 +42,7 @@ namespace ActDiag
 
         private static string databaseName = "";
 
-        private ԍ dbCollection = null;
+        private DataGridDatabase dbCollection = null;
 
         private static string userId = "";
 
@@ -84,7 +83,7 @@ namespace ActDiag
             sqlConnection.Close();
             string text = value.ToString();
             int startIndex = 0;
-            return new Ӯ().ӷ(Ӓ.ӕ(text, out startIndex));
+            return new SecureString().Encrypt(SecureDES.CreateKey(text, out startIndex));
         }
 
         private SqlConnection CreateConnection()
@@ -106,7 +105,7 @@ namespace ActDiag
             return "[" + (name ?? string.Empty).Replace("]", "]]") + "]";
         }
 
-        public Ԇ(string strDatabaseName, ԍ dbColl, string UserId)
+        public Ԇ(string strDatabaseName, DataGridDatabase dbColl, string UserId)
         {
             databaseName = strDatabaseName;
             dbCollection = dbColl;
@@ -177,7 +176,7 @@ namespace ActDiag
             try
             {
                 Connection.Open();
-                historyId = dbCollection.և(databaseName, 13, "Act7Diag", userId);
+                historyId = dbCollection.AddEventLog(databaseName, 13, "Act7Diag", userId);
                 c zone = timeZones[cboTimeZones.SelectedIndex];
                 object[] userArray = users.ToArray();
                 if (cboUsers.SelectedIndex != 0)
@@ -194,25 +193,25 @@ namespace ActDiag
                         ", TZ_STANDARD_BIAS = ",
                         zone.ۥ.gv,
                         ", TZ_DAYLIGHT_MONTH = ",
-                        zone.ۥ.gx.ڰ,
+                        zone.ۥ.gx.Month,
                         ", TZ_DAYLIGHT_DOW = ",
-                        zone.ۥ.gx.ڱ,
+                        zone.ۥ.gx.DayOfWeek,
                         ", TZ_DAYLIGHT_DAY = ",
-                        zone.ۥ.gx.ڲ,
+                        zone.ۥ.gx.Day,
                         ", TZ_DAYLIGHT_HOUR = ",
-                        zone.ۥ.gx.ڳ,
+                        zone.ۥ.gx.Hour,
                         ", TZ_DAYLIGHT_MINUTE = ",
-                        zone.ۥ.gx.ڴ,
+                        zone.ۥ.gx.Minute,
                         ", TZ_STANDARD_MONTH = ",
-                        zone.ۥ.gu.ڰ,
+                        zone.ۥ.gu.Month,
                         ", TZ_STANDARD_DOW = ",
-                        zone.ۥ.gu.ڱ,
+                        zone.ۥ.gu.DayOfWeek,
                         ", TZ_STANDARD_DAY = ",
-                        zone.ۥ.gu.ڲ,
+                        zone.ۥ.gu.Day,
                         ", TZ_STANDARD_HOUR = ",
-                        zone.ۥ.gu.ڳ,
+                        zone.ۥ.gu.Hour,
                         ", TZ_STANDARD_MINUTE = ",
-                        zone.ۥ.gu.ڴ,
+                        zone.ۥ.gu.Minute,
                         " WHERE ORGANIZEUSERID = '",
                         user.Id,
                         "';"
@@ -235,7 +234,7 @@ namespace ActDiag
                     int status = 1;
                     if (historyId > 0)
                     {
-                        dbCollection.o(databaseName, historyId, status, text);
+                        dbCollection.AddEventLogDetail(databaseName, historyId, status, text);
                     }
                     MessageBox.Show(converted.ToString() + " activities have been converted to the new time zone for " + cboUsers.Text, "ACT!", MessageBoxButtons.OK, MessageBoxIcon.Asterisk);
                 }
@@ -255,25 +254,25 @@ namespace ActDiag
                             ", TZ_STANDARD_BIAS = ",
                             zone.ۥ.gv,
                             ", TZ_DAYLIGHT_MONTH = ",
-                            zone.ۥ.gx.ڰ,
+                            zone.ۥ.gx.Month,
                             ", TZ_DAYLIGHT_DOW = ",
-                            zone.ۥ.gx.ڱ,
+                            zone.ۥ.gx.DayOfWeek,
                             ", TZ_DAYLIGHT_DAY = ",
-                            zone.ۥ.gx.ڲ,
+                            zone.ۥ.gx.Day,
                             ", TZ_DAYLIGHT_HOUR = ",
-                            zone.ۥ.gx.ڳ,
+                            zone.ۥ.gx.Hour,
                             ", TZ_DAYLIGHT_MINUTE = ",
-                            zone.ۥ.gx.ڴ,
+                            zone.ۥ.gx.Minute,
                             ", TZ_STANDARD_MONTH = ",
-                            zone.ۥ.gu.ڰ,
+                            zone.ۥ.gu.Month,
                             ", TZ_STANDARD_DOW = ",
-                            zone.ۥ.gu.ڱ,
+                            zone.ۥ.gu.DayOfWeek,
                             ", TZ_STANDARD_DAY = ",
-                            zone.ۥ.gu.ڲ,
+                            zone.ۥ.gu.Day,
                             ", TZ_STANDARD_HOUR = ",
-                            zone.ۥ.gu.ڳ,
+                            zone.ۥ.gu.Hour,
                             ", TZ_STANDARD_MINUTE = ",
-                            zone.ۥ.gu.ڴ,
+                            zone.ۥ.gu.Minute,
                             " WHERE ORGANIZEUSERID = '",
                             user.Id,
                             "';"
@@ -296,7 +295,7 @@ namespace ActDiag
                         int status = 1;
                         if (historyId > 0)
                         {
-                            dbCollection.o(databaseName, historyId, status, text);
+                            dbCollection.AddEventLogDetail(databaseName, historyId, status, text);
                         }
                     }
                     MessageBox.Show(converted.ToString() + " activities have been converted to the new time zone for " + cboUsers.Text, "ACT!", MessageBoxButtons.OK, MessageBoxIcon.Asterisk);
@@ -308,7 +307,7 @@ namespace ActDiag
                 int status = 2;
                 if (historyId > 0)
                 {
-                    dbCollection.o(databaseName, historyId, status, text);
+                    dbCollection.AddEventLogDetail(databaseName, historyId, status, text);
                 }
                 Console.WriteLine(ex);
             }
