@@ -409,7 +409,8 @@ namespace Act.Application
             // 1920x1080 screen goes at (760, 390).
             createParams.X = (screenBounds.Width - createParams.Width) / 2;
             createParams.Y = (screenBounds.Height - createParams.Height) / 2;
-            createParams.Style = WS_POPUP | WS_VISIBLE;
+            // Shown by ShowWindow below: Mono cannot map a plain NativeWindow made with WS_VISIBLE.
+            createParams.Style = WS_POPUP;
             createParams.Caption = strCaption;
             CreateHandle(createParams);
             User32.ShowWindow(Handle, SW_SHOW);
@@ -427,7 +428,10 @@ namespace Act.Application
 
         public void Dispose()
         {
-            DestroyHandle();
+            // Mono cannot destroy a plain NativeWindow itself: the handle is let go, then destroyed.
+            IntPtr handle = Handle;
+            ReleaseHandle();
+            User32.DestroyWindow(handle);
             if (image != null)
             {
                 image.Dispose();

@@ -1,0 +1,7 @@
+namespace Act.Framework
+{
+    /// <summary>The application framework; its assembly carries the build version.</summary>
+    public sealed class ActFramework
+    {
+    }
+}
