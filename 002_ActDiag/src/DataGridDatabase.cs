@@ -137,12 +137,13 @@ namespace ActDiag {
 
 			this.databaseDataSet= GetDatabases();
 
-			if (!DataGrid1.TableStyles.Contains("DatabaseCollection")){
-				DataGrid1.TableStyles.Add(GetTableStyle());
-			}
-
 			DataGrid1.DataSource = databaseDataSet;
 			DataGrid1.DataMember = "DatabaseCollection";
+			// Mono's DataGrid empties the shown table style when the data source changes: add it again after binding.
+			if (!DataGrid1.TableStyles.Contains("DatabaseCollection") || DataGrid1.TableStyles["DatabaseCollection"].GridColumnStyles.Count == 0){
+				DataGrid1.TableStyles.Clear();
+				DataGrid1.TableStyles.Add(GetTableStyle());
+			}
 		}
 		private DataSet GetDatabases(){
 			System.Data.SqlClient.SqlCommand Cmd1 = this.Conn.CreateCommand();
