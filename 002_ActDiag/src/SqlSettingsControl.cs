@@ -320,7 +320,7 @@ namespace ActDiag
         /// Registry.LocalMachine is opened without a view flag, so a 32-bit process on 64-bit
         /// Windows reads the redirected WOW6432Node view.
         /// </summary>
-        private static string TcpPortKeyPath = "SOFTWARE\\Microsoft\\Microsoft SQL Server\\ACT7\\MSSQLServer\\SuperSocketNetLib\\Tcp";
+        internal static string TcpPortKeyPath = "SOFTWARE\\Microsoft\\Microsoft SQL Server\\ACT7\\MSSQLServer\\SuperSocketNetLib\\Tcp";
         private static string TcpPortValueName = "TcpPort";
         private static string TcpDynamicPortsKeyPath = "SOFTWARE\\Microsoft\\Microsoft SQL Server\\ACT7\\MSSQLServer\\SuperSocketNetLib\\Tcp";
         private static string TcpDynamicPortsValueName = "TcpDynamicPorts";

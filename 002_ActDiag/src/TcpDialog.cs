@@ -13,8 +13,6 @@ namespace ActDiag
     /// </summary>
     internal class ԁ : Form
     {
-        internal const string TcpKeyPath = "SOFTWARE\\Microsoft\\Microsoft SQL Server\\ACT7\\MSSQLServer\\SuperSocketNetLib\\Tcp";
-
         internal RadioButton staticPort = new RadioButton();
         internal RadioButton dynamicPorts = new RadioButton();
         internal TextBox port = new TextBox();
@@ -46,7 +44,7 @@ namespace ActDiag
             this.AcceptButton = this.ok;
             this.CancelButton = this.cancel;
             this.Controls.AddRange(new Control[] { this.staticPort, this.port, this.dynamicPorts, this.hide, this.ok, this.cancel });
-            using (RegistryKey key = Registry.LocalMachine.OpenSubKey(TcpKeyPath))
+            using (RegistryKey key = Registry.LocalMachine.OpenSubKey(SqlSettingsControl.TcpPortKeyPath))
             {
                 object dynamic = (key == null) ? null : key.GetValue("TcpDynamicPorts");
                 this.port.Text = (key == null) ? string.Empty : Convert.ToString(key.GetValue("TcpPort"));
@@ -65,7 +63,7 @@ namespace ActDiag
                 MessageBox.Show("Enter a port number from 1 to 65535.", this.Text, MessageBoxButtons.OK, MessageBoxIcon.Exclamation);
                 return;
             }
-            using (RegistryKey key = Registry.LocalMachine.CreateSubKey(TcpKeyPath))
+            using (RegistryKey key = Registry.LocalMachine.CreateSubKey(SqlSettingsControl.TcpPortKeyPath))
             {
                 if (this.staticPort.Checked)
                 {

@@ -18,7 +18,7 @@ namespace ActDiag.Tests
         static void WithRegistry(Action test)
         {
             // Deepest first; what was not there before is deleted again, what was is put back.
-            string[] paths = { ԁ.TcpKeyPath, NetLib, NetLib.Remove(NetLib.LastIndexOf('\\')), NetLib.Remove(NetLib.IndexOf("\\MSSQLServer")) };
+            string[] paths = { SqlSettingsControl.TcpPortKeyPath, NetLib, NetLib.Remove(NetLib.LastIndexOf('\\')), NetLib.Remove(NetLib.IndexOf("\\MSSQLServer")) };
             var saved = new Dictionary<string, Tuple<string, object, RegistryValueKind>[]>();
             foreach (string path in paths)
                 using (RegistryKey key = Registry.LocalMachine.OpenSubKey(path))
@@ -27,7 +27,7 @@ namespace ActDiag.Tests
             {
                 using (RegistryKey key = Registry.LocalMachine.CreateSubKey(NetLib))
                     key.SetValue("ProtocolList", new[] { "tcp" }, RegistryValueKind.MultiString);
-                using (RegistryKey key = Registry.LocalMachine.CreateSubKey(ԁ.TcpKeyPath))
+                using (RegistryKey key = Registry.LocalMachine.CreateSubKey(SqlSettingsControl.TcpPortKeyPath))
                 {
                     key.SetValue("TcpPort", "1433");
                     key.SetValue("TcpDynamicPorts", "");
@@ -110,7 +110,7 @@ namespace ActDiag.Tests
         {
             WithRegistry(() =>
             {
-                using (RegistryKey key = Registry.LocalMachine.CreateSubKey(ԁ.TcpKeyPath))
+                using (RegistryKey key = Registry.LocalMachine.CreateSubKey(SqlSettingsControl.TcpPortKeyPath))
                     key.SetValue("TcpHideFlag", "x");
                 using (RegistryKey key = Registry.LocalMachine.CreateSubKey(NetLib))
                     key.SetValue("ProtocolList", new string[0], RegistryValueKind.MultiString);
