@@ -271,9 +271,11 @@ namespace SqlServer
 		/// <summary>A procedure's SQLite text, from the database or, for a system procedure (sp_), from master.</summary>
 		string Body(string database, string proc, string written)
 		{
-			object body = Query(null, database, "SELECT BODY FROM SYS_PROCEDURE WHERE NAME = @name", new Dictionary<string, object> { { "@name", proc } });
+			const string find = "SELECT BODY FROM SYS_PROCEDURE WHERE NAME = @name";
+			Dictionary<string, object> name = new Dictionary<string, object> { { "@name", proc } };
+			object body = Query(null, database, find, name);
 			if (body == null && proc.StartsWith("sp_", StringComparison.OrdinalIgnoreCase))
-				body = Query(null, "master", "SELECT BODY FROM SYS_PROCEDURE WHERE NAME = @name", new Dictionary<string, object> { { "@name", proc } });
+				body = Query(null, "master", find, name);
 			if (body == null) throw new SqlError(2812, "Could not find stored procedure '" + written + "'.");
 			return (string)body;
 		}
