@@ -119,6 +119,8 @@ namespace ActDiag.Tests
             Run("Sales", DialogResult.No, grid => grid.DetailReport_Click(null, EventArgs.Empty));
             Assert.Empty(File.ReadAllLines(Path.Combine(desktop, "Sales - Database Fields Detail.txt")));
             Assert.Equal(new[] { "A procedure that this action needs is missing from the database." }, Run("master", DialogResult.No, grid => grid.SyncConfigReport_Click(null, EventArgs.Empty)));
+            foreach (string file in new[] { "Contacts - Database Fields Summary.txt", "Contacts - Sync Preview.txt", "Sales - Database Fields Detail.txt", "master - Sync Configuration.txt" })
+                File.Delete(Path.Combine(desktop, file));
         }
 
         // Job 5: a rebuild with its event log entry, and a database that lacks the procedure.
