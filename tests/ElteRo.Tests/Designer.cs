@@ -19,6 +19,7 @@ namespace ElteRo.Tests
 		internal Field Title, City, Phone;
 		internal new Field Name;
 		internal int SelectionChanges;
+		internal bool WhollyInvalidated;
 
 		internal Designer(int width = 800, int height = 600)
 		{
@@ -46,6 +47,12 @@ namespace ElteRo.Tests
 		{
 			Field f = new Field { Name = name, Text = text, Left = left, Top = top, Width = width, Height = height };
 			return r.Sections[section].Fields.Add(f);
+		}
+
+		protected override void OnInvalidated(InvalidateEventArgs e)
+		{
+			WhollyInvalidated |= e.InvalidRect.Contains(ClientRectangle);
+			base.OnInvalidated(e);
 		}
 
 		void IDisposable.Dispose()

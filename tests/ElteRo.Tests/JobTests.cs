@@ -86,6 +86,13 @@ namespace ElteRo.Tests
 				d.Key(Keys.Right | Keys.Control);
 				Assert.Equal(2400 + d.ToTwipsX(36), d.Phone.Left);
 
+				// a move past the section's bottom grows it, and the whole view is drawn again
+				d.WhollyInvalidated = false;
+				int bottom = d.SectionTop(SectionTypeEnum.Detail) + d.ToPixelsY(1440);
+				d.Drag(d.At(d.Phone, 5, 2), new Point(d.At(d.Phone, 5, 2).X, bottom - 3));
+				Assert.True(d.Sec(SectionTypeEnum.Detail).Height > 1440);
+				Assert.True(d.WhollyInvalidated);
+
 				Point to = new Point(d.At(d.Phone, 5, 0).X, d.SectionTop(SectionTypeEnum.GroupFooter1) + 10);
 				d.Drag(d.At(d.Phone, 5, 5), to);
 				Assert.Equal(SectionTypeEnum.GroupFooter1, d.Phone.Section);
@@ -208,6 +215,10 @@ namespace ElteRo.Tests
 			using (Designer d = new Designer())
 			{
 				ClipboardHandler clip = d.ClipboardHandler;
+				Clipboard.Clear();
+				d.SelectedSection = d.Sec(SectionTypeEnum.Detail);
+				Assert.False(clip.CanPaste);
+				Assert.False(clip.Paste());
 				d.Click(d.At(d.Name, 5, 5));
 				Assert.True(clip.Copy());
 				Assert.True(clip.Paste());

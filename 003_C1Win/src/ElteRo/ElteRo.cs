@@ -58,7 +58,7 @@ namespace C1.Win.ElteRo
                     return false;
 
                 IDataObject idataObject = Clipboard.GetDataObject();
-                return idataObject.GetDataPresent(_clipFormat);
+                return idataObject != null && idataObject.GetDataPresent(_clipFormat);
             }
         }
 
@@ -140,7 +140,7 @@ namespace C1.Win.ElteRo
             // get rdl from clipboard
             IDataObject idataObject = Clipboard.GetDataObject();
             // Data in another format, or no data, yields null and nothing is pasted.
-            string rdl = idataObject.GetData(_clipFormat) as string;
+            string rdl = idataObject == null ? null : idataObject.GetData(_clipFormat) as string;
             if (rdl == null)
                 return false;
 

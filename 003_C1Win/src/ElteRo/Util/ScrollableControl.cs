@@ -54,6 +54,9 @@ namespace C1.Win.ElteRo.Util
 			get { return _scrollSize; }
 			set
 			{
+				// a new size means the layout changed, so the whole view is drawn again
+				if (value != _scrollSize)
+					Invalidate();
 				_scrollSize = value;
 				UpdateScrollBars();
 			}
