@@ -316,7 +316,7 @@ namespace ActDiag {
 					Conn.Open();
 					SqlDataReader myReader = myCmd.ExecuteReader();
 					while (myReader.Read()){
-						line = myReader.GetString(0);
+						line = myReader.GetString(0) + string.Join("\t", System.Linq.Enumerable.Select(System.Linq.Enumerable.Range(1, myReader.FieldCount - 1), i => myReader.GetValue(i)));
 						myFile.WriteLine(line);
 					}
 					myFile.Close();

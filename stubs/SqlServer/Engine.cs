@@ -5,6 +5,7 @@
 // that does its work; an empty one is accepted and changes no data.
 using System;
 using System.Collections.Generic;
+using System.Globalization;
 using System.IO;
 using System.Linq;
 using System.Text.RegularExpressions;
@@ -55,9 +56,10 @@ namespace SqlServer
 				"BEGIN SET @uACCESSORID = @uUSERID; EXEC dbo.PRC_ADD_EVENTLOG @nEVENTLOGTYPEID = {any}, @nEVENTLOGID = @nNEW_EVENTLOGID OUTPUT, " +
 				"@cEVENTSOURCE = @cSOURCE, @uEVENTUSERID = @uACCESSORID ;END SELECT ISNULL(@nNEW_EVENTLOGID, 0) AS 'EVENTLOGID'"), AddEventLog);
 			Map("DELETE {db}.dbo.CTL_EVENTLOGDETAIL WHERE EVENTLOGID = {id} AND STATUSNUM = 1", "DELETE FROM CTL_EVENTLOGDETAIL WHERE EVENTLOGID = @id AND STATUSNUM = 1");
-			// the engine's own maintenance: accepted, no data changes
+			// the engine's own maintenance: the user mode is accepted with no change, reindex and shrink are SQLite's
 			Map("ALTER DATABASE {db} SET {mode}", "");
-			Map("DBCC SHRINKDATABASE({db}, {percent})", "");
+			Map("EXEC {db}.dbo.sp_MSforEachTable 'DBCC DBREINDEX(''?'', '''', 0) WITH NO_INFOMSGS'", "REINDEX");
+			Map("DBCC SHRINKDATABASE({db}, {percent})", "VACUUM");
 			Add(Pattern("DROP DATABASE {db}"), (s, m, a) => Drop(Name(m)));
 			// the fixes
 			Map("UPDATE dbo.TBL_ACTIVITY SET ISRECURENDLESS = 1 WHERE RECURPERIOD = 0 AND ISRECURENDLESS = 0",
@@ -84,6 +86,32 @@ namespace SqlServer
 				"UPDATE TBL_PHONE SET NUMBERDISPLAY = @cNUMBERDISPLAY WHERE PHONEID = @uPHONEID");
 			Map("UPDATE {db}.dbo.TBL_PHONE SET PHONEMASKID = @uPHONEMASKID WHERE PHONEID = @uPHONEID",
 				"UPDATE TBL_PHONE SET PHONEMASKID = @uPHONEMASKID WHERE PHONEID = @uPHONEID");
+			// Rebuild Sync Objects after its procedures: update-column rows of virtual columns move to the real
+			// column of the same table and ordinal (#SYNCFIX), those left are deleted, system columns get their
+			// ordinals, and the sync database maps are emptied with their ids starting again at 1
+			Map("CREATE TABLE #SYNCFIX {any} DROP TABLE #SYNCFIX",
+				"CREATE TEMP TABLE SYNCFIX (TABLEID TEXT, VIRT_COLUMNLUID INTEGER, ORDINAL INTEGER, REAL_COLUMNLUID INTEGER); " +
+				"INSERT INTO SYNCFIX SELECT DISTINCT C2.TABLEID, SRU.COLUMNLUID, C2.ORDINAL, NULL FROM CTL_SYNCROW_UPDATECOLUMN SRU " +
+				"INNER JOIN CTL_SYNCCOLUMN SC ON SRU.COLUMNLUID = SC.COLUMNLUID INNER JOIN TBL_SYSCOLUMN C2 ON SC.COLUMNID = C2.COLUMNID WHERE C2.TYPENUM > 1 " +
+				"AND EXISTS (SELECT 1 FROM VWX_SYNCROW_UPDATE SRU INNER JOIN CTL_SYNCCOLUMN SC ON SRU.COLUMNLUID = SC.COLUMNLUID " +
+				"INNER JOIN TBL_SYSCOLUMN C ON SC.COLUMNID = C.COLUMNID WHERE C.TYPENUM > 1); " +
+				"UPDATE SYNCFIX SET REAL_COLUMNLUID = (SELECT SC.COLUMNLUID FROM TBL_SYSCOLUMN PC INNER JOIN CTL_SYNCCOLUMN SC ON SC.COLUMNID = PC.COLUMNID " +
+				"WHERE PC.TABLEID = SYNCFIX.TABLEID AND PC.ORDINAL = SYNCFIX.ORDINAL AND PC.TYPENUM IN (0, 1)); " +
+				"UPDATE CTL_SYNCROW_UPDATECOLUMN SET COLUMNLUID = (SELECT REAL_COLUMNLUID FROM SYNCFIX WHERE VIRT_COLUMNLUID = CTL_SYNCROW_UPDATECOLUMN.COLUMNLUID) " +
+				"WHERE EXISTS (SELECT 1 FROM SYNCFIX FIX WHERE FIX.VIRT_COLUMNLUID = CTL_SYNCROW_UPDATECOLUMN.COLUMNLUID AND NOT EXISTS (SELECT 1 " +
+				"FROM CTL_SYNCROW_UPDATECOLUMN X WHERE X.SYNCROWID = CTL_SYNCROW_UPDATECOLUMN.SYNCROWID AND X.COLUMNLUID = FIX.REAL_COLUMNLUID)); " +
+				"DROP TABLE SYNCFIX");
+			Map("DELETE {db}.dbo.CTL_SYNCROW_UPDATECOLUMN FROM {db}.dbo.CTL_SYNCROW_UPDATECOLUMN INNER JOIN {db}.dbo.VWX_SYNC_COLUMNS SC " +
+				"ON {db}.dbo.CTL_SYNCROW_UPDATECOLUMN.COLUMNLUID = SC.COLUMNLUID WHERE SC.COLUMN_TYPENUM > 1",
+				"DELETE FROM CTL_SYNCROW_UPDATECOLUMN WHERE COLUMNLUID IN (SELECT COLUMNLUID FROM VWX_SYNC_COLUMNS WHERE COLUMN_TYPENUM > 1)");
+			const string ordinals = "UPDATE dbo.TBL_SYSCOLUMN SET ORDINAL = 29998 WHERE TYPENUM = 5 AND ORDINAL <> 29998; " +
+				"UPDATE dbo.TBL_SYSCOLUMN SET ORDINAL = 29999 WHERE TYPENUM = 2 AND ORDINAL <> 29999; UPDATE dbo.TBL_SYSCOLUMN SET ORDINAL = 30000 WHERE TYPENUM = 3 AND ORDINAL <> 30000";
+			Map(ordinals, ordinals.Replace("dbo.", ""));
+			Map("TRUNCATE TABLE dbo.CTL_SYNCDBMAP_ROWSCHEMA; TRUNCATE TABLE dbo.CTL_SYNCDBMAP_ROWDATA; TRUNCATE TABLE dbo.CTL_SYNCDBMAP_ROWEXCEPTION; " +
+				"DBCC CHECKIDENT(CTL_SYNCDBMAP_ROWSCHEMA, RESEED, 1) WITH NO_INFOMSGS; DBCC CHECKIDENT(CTL_SYNCDBMAP_ROWDATA, RESEED, 1) WITH NO_INFOMSGS; " +
+				"DBCC CHECKIDENT(CTL_SYNCDBMAP_ROWEXCEPTION, RESEED, 1) WITH NO_INFOMSGS",
+				"DELETE FROM CTL_SYNCDBMAP_ROWSCHEMA; DELETE FROM CTL_SYNCDBMAP_ROWDATA; DELETE FROM CTL_SYNCDBMAP_ROWEXCEPTION; " +
+				"UPDATE sqlite_sequence SET seq = 0 WHERE name IN ('CTL_SYNCDBMAP_ROWSCHEMA', 'CTL_SYNCDBMAP_ROWDATA', 'CTL_SYNCDBMAP_ROWEXCEPTION')");
 			// a procedure, with EXEC or as the batch's first statement
 			Add(Exec, Call);
 		}
@@ -257,6 +285,11 @@ namespace SqlServer
 					value.EndsWith("'") ? value.Substring(value.IndexOf('\'') + 1, value.Length - value.IndexOf('\'') - 2).Replace("''", "'") :
 					value.Equals("NULL", StringComparison.OrdinalIgnoreCase) ? null : (object)long.Parse(value);
 			}
+			// a datetime parameter (@d…) given as text is read as us_english reads it, and stored as SQLite's date text
+			DateTime date;
+			foreach (string key in args.Keys.Where(k => k.StartsWith("@d", StringComparison.Ordinal) && args[k] is string).ToList())
+				if (DateTime.TryParse((string)args[key], CultureInfo.GetCultureInfo("en-US"), DateTimeStyles.None, out date)) args[key] = date.ToString("yyyy-MM-dd HH:mm:ss");
+				else throw new SqlError(241, "Conversion failed when converting date and/or time from character string.");
 			if (proc.Equals("PRC_GETDATABASES", StringComparison.OrdinalIgnoreCase) && database == "master") Databases(s);
 			else Query(s, database, Body(database, proc, m.Groups["db"].Success ? database + ".dbo." + proc : proc), args);
 		}

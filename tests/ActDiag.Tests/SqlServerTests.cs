@@ -4,6 +4,7 @@ using System.IO;
 using System.Linq;
 using System.Reflection;
 using System.Windows.Forms;
+using Mono.Data.Sqlite;
 using Xunit;
 
 // The jobs below share the running instance and show forms: one at a time.
@@ -112,7 +113,7 @@ namespace ActDiag.Tests
             string desktop = Environment.GetFolderPath(Environment.SpecialFolder.Desktop);
             Directory.CreateDirectory(desktop);
             List<string> shown = Run("Contacts", DialogResult.No, grid => { grid.SummaryReport_Click(null, EventArgs.Empty); grid.SyncPreviewReport_Click(null, EventArgs.Empty); });
-            Assert.Equal(new[] { "2 (r7)\t", "1\t", "2 (r7)\t" }, File.ReadAllLines(Path.Combine(desktop, "Contacts - Database Fields Summary.txt")));
+            Assert.Equal(new[] { "2 (r7)\t2\tActivity", "1\t3\tContact", "2 (r7)\t1\tContact" }, File.ReadAllLines(Path.Combine(desktop, "Contacts - Database Fields Summary.txt")));
             Assert.Equal(new[] { "Activity: 1 record(s) to send", "Contact: 1 record(s) to receive", "Contact: 2 record(s) to send" },
                 File.ReadAllLines(Path.Combine(desktop, "Contacts - Sync Preview.txt")));
             Assert.StartsWith("The sync preview report has been written to your desktop for Contacts.", shown.Last());
@@ -123,9 +124,10 @@ namespace ActDiag.Tests
                 File.Delete(Path.Combine(desktop, file));
         }
 
-        // Job 5: a rebuild with its event log entry, and a database that lacks the procedure.
+        // Job 5: the rebuilds and the reindex; a rebuild logs its run, a database that lacks the procedure says so,
+        // and the sync objects' rows are repaired step by step.
         [Fact]
-        public void RebuildSecurityLogsItsRunOrReportsTheMissingProcedure()
+        public void RebuildsAndReindexRunOrReportTheMissingProcedure()
         {
             List<string> shown = Run("ACT7Demo", DialogResult.Yes, grid =>
             {
@@ -136,6 +138,21 @@ namespace ActDiag.Tests
             Assert.Equal("The security has been rebuilt for ACT7Demo", shown[1]);
             shown = Run("msdb", DialogResult.Yes, grid => grid.RebuildSecurity());
             Assert.Equal("A procedure that this action needs is missing from the database.", shown[1]);
+            Assert.Equal("The reindex has completed for Sales", Run("Sales", DialogResult.Yes, grid => grid.ReindexDatabase()).Last());
+
+            string file = null;
+            shown = Run("Contacts", DialogResult.Yes, grid => { file = grid.SelectedDatabase.Location; grid.RebuildSyncObjects(); });
+            Assert.Equal("The sync objects have been rebuilt for Contacts", shown.Last());
+            using (SqliteConnection c = new SqliteConnection("Data Source=" + file))
+            {
+                c.Open();
+                Func<string, string> rows = sql => { using (SqliteCommand cmd = new SqliteCommand(sql, c)) return Convert.ToString(cmd.ExecuteScalar()); };
+                Assert.Equal("1 1,2 2,3 1", rows("SELECT group_concat(SYNCROWID || ' ' || COLUMNLUID) FROM (SELECT * FROM CTL_SYNCROW_UPDATECOLUMN ORDER BY 1)"));
+                Assert.Equal("CREATEDATE 29999,EDITDATE 30000,RECORDMANAGER 29998", rows("SELECT group_concat(NAME || ' ' || ORDINAL) FROM TBL_SYSCOLUMN WHERE TYPENUM IN (2, 3, 5)"));
+                Assert.Equal("Sync planned", rows("SELECT group_concat(DETAILS) FROM CTL_SYNCLOG"));
+                Assert.Equal("0", rows("SELECT (SELECT COUNT(*) FROM CTL_SYNCDBMAP_ROWDATA) + (SELECT COUNT(*) FROM CTL_SYNCDBMAP_ROWEXCEPTION)"));
+                Assert.Equal("1", rows("INSERT INTO CTL_SYNCDBMAP_ROWSCHEMA (TABLENAME) VALUES ('Contact'); SELECT ROWSCHEMAID FROM CTL_SYNCDBMAP_ROWSCHEMA"));
+            }
         }
 
         // Job 6: a system database is refused, the e-mail store asks once more and goes.
