@@ -56,9 +56,8 @@ namespace SqlServer
 				"BEGIN SET @uACCESSORID = @uUSERID; EXEC dbo.PRC_ADD_EVENTLOG @nEVENTLOGTYPEID = {any}, @nEVENTLOGID = @nNEW_EVENTLOGID OUTPUT, " +
 				"@cEVENTSOURCE = @cSOURCE, @uEVENTUSERID = @uACCESSORID ;END SELECT ISNULL(@nNEW_EVENTLOGID, 0) AS 'EVENTLOGID'"), AddEventLog);
 			Map("DELETE {db}.dbo.CTL_EVENTLOGDETAIL WHERE EVENTLOGID = {id} AND STATUSNUM = 1", "DELETE FROM CTL_EVENTLOGDETAIL WHERE EVENTLOGID = @id AND STATUSNUM = 1");
-			// the engine's own maintenance: the user mode is accepted with no change, reindex and shrink are SQLite's
+			// the engine's own maintenance: the user mode is accepted with no change, shrink is SQLite's (reindex: seed.sql)
 			Map("ALTER DATABASE {db} SET {mode}", "");
-			Map("EXEC {db}.dbo.sp_MSforEachTable 'DBCC DBREINDEX(''?'', '''', 0) WITH NO_INFOMSGS'", "REINDEX");
 			Map("DBCC SHRINKDATABASE({db}, {percent})", "VACUUM");
 			Add(Pattern("DROP DATABASE {db}"), (s, m, a) => Drop(Name(m)));
 			// the fixes
