@@ -74,8 +74,15 @@ namespace ActDiag
 			cmd.CommandText = sql;
 			cmd.CommandTimeout = commandTimeOut;
 			conn.Open();
-			object result = cmd.ExecuteScalar();
-			conn.Close();
+			object result;
+			try
+			{
+				result = cmd.ExecuteScalar();
+			}
+			finally
+			{
+				conn.Close();
+			}
 			string token = result.ToString();
 			byte[] key;
 			string payload = token;
@@ -331,19 +338,24 @@ namespace ActDiag
 		internal string BinFolder()
 {
 			RegistryKey baseKey = Registry.LocalMachine;
-			RegistryKey sk1 = baseKey.OpenSubKey(KEY_NAME);
-			object os = (sk1 != null) ? sk1.GetValue(KEY_VALUENAME) : null;
-			string result = (os != null) ? os.ToString() : null;
-			if (result != null)
-				result += "\\binn";
-			return result;
+			using (RegistryKey sk1 = baseKey.OpenSubKey(KEY_NAME))
+			{
+				object os = (sk1 != null) ? sk1.GetValue(KEY_VALUENAME) : null;
+				string result = (os != null) ? os.ToString() : null;
+				if (result != null)
+					result += "\\binn";
+				return result;
+			}
 		}
 		internal string getSQLServerServiceAccountName()
 {
 			RegistryKey root = Registry.LocalMachine;
-			RegistryKey sk1 = root.OpenSubKey(SERVICE_NAME);
-			string result = sk1.GetValue(SERVICE_VALUENAME).ToString();
-			return result;
+			using (RegistryKey sk1 = root.OpenSubKey(SERVICE_NAME))
+			{
+				object os = (sk1 != null) ? sk1.GetValue(SERVICE_VALUENAME) : null;
+				string result = (os != null) ? os.ToString() : null;
+				return result;
+			}
 		}
 		private string getServerLocation()
 {
@@ -377,6 +389,7 @@ namespace ActDiag
 			catch (Exception ex)
 			{
 				Console.WriteLine(ex);
+				MessageBox.Show(ex.Message, "ACT! Diagnostics", MessageBoxButtons.OK, MessageBoxIcon.Error);
 			}
 			finally
 			{

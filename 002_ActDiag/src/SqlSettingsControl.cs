@@ -98,17 +98,19 @@ namespace ActDiag
             try
             {
                 string fileName = "SecurityCmdLnApp.exe";
-                Process process = new Process();
-                process.StartInfo.FileName = fileName;
-                process.StartInfo.CreateNoWindow = true;
-                // With UseShellExecute false, a bare file name is looked up through the
-                // CreateProcess search order: the application directory, the current directory,
-                // the system directories, then PATH.
-                process.StartInfo.UseShellExecute = false;
-                process.Start();
-                // Blocks the UI thread until the tool exits, so the success message and closing ڗ
-                // come only after the reset has finished.
-                process.WaitForExit();
+                using (Process process = new Process())
+                {
+                    process.StartInfo.FileName = fileName;
+                    process.StartInfo.CreateNoWindow = true;
+                    // With UseShellExecute false, a bare file name is looked up through the
+                    // CreateProcess search order: the application directory, the current directory,
+                    // the system directories, then PATH.
+                    process.StartInfo.UseShellExecute = false;
+                    process.Start();
+                    // Blocks the UI thread until the tool exits, so the success message and closing ڗ
+                    // come only after the reset has finished.
+                    process.WaitForExit();
+                }
                 MessageBox.Show(Globals.Resources.GetString("CompletedResetSQLPassword"), Globals.Resources.GetString("ResetSQLPasswordText"), MessageBoxButtons.OK, MessageBoxIcon.Asterisk);
                 this.OnCompleted(EventArgs.Empty);
                 this.ڗ.Close();
@@ -123,6 +125,10 @@ namespace ActDiag
                 else if (exception.NativeErrorCode == num2)
                 {
                     MessageBox.Show(exception.Message + Globals.Resources.GetString("SecurityCmdLnAppFilePermissionDenied"), Globals.Resources.GetString("ResetSQLPasswordText"), MessageBoxButtons.OK, MessageBoxIcon.Hand);
+                }
+                else
+                {
+                    MessageBox.Show(exception.Message + Globals.Resources.GetString("ResetSQLPasswordError"), Globals.Resources.GetString("ResetSQLPasswordText"), MessageBoxButtons.OK, MessageBoxIcon.Hand);
                 }
             }
             catch (Exception exception2)
@@ -172,13 +178,23 @@ namespace ActDiag
         private string GetTcpPort()
         {
             RegistryKey localMachine = Registry.LocalMachine;
-            return localMachine.OpenSubKey(TcpPortKeyPath).GetValue(TcpPortValueName).ToString();
+            using (RegistryKey subKey = localMachine.OpenSubKey(TcpPortKeyPath))
+            {
+                return subKey.GetValue(TcpPortValueName).ToString();
+            }
         }
 
+        /// <summary>
+        /// A missing value gives null, as a static port may be set without one.
+        /// </summary>
         private string GetTcpDynamicPorts()
         {
             RegistryKey localMachine = Registry.LocalMachine;
-            return localMachine.OpenSubKey(TcpDynamicPortsKeyPath).GetValue(TcpDynamicPortsValueName).ToString();
+            using (RegistryKey subKey = localMachine.OpenSubKey(TcpDynamicPortsKeyPath))
+            {
+                object value = subKey.GetValue(TcpDynamicPortsValueName);
+                return (value == null) ? null : value.ToString();
+            }
         }
 
         /// <summary>
@@ -188,16 +204,18 @@ namespace ActDiag
         private bool IsTcpHidden()
         {
             RegistryKey localMachine = Registry.LocalMachine;
-            RegistryKey subKey = localMachine.OpenSubKey(TcpHideFlagKeyPath);
-            int i = 0;
-            try
+            using (RegistryKey subKey = localMachine.OpenSubKey(TcpHideFlagKeyPath))
             {
-                i = int.Parse(subKey.GetValue(TcpHideFlagValueName).ToString());
+                int i = 0;
+                try
+                {
+                    i = int.Parse(subKey.GetValue(TcpHideFlagValueName).ToString());
+                }
+                catch (Exception)
+                {
+                }
+                return (i != 0);
             }
-            catch (Exception)
-            {
-            }
-            return (i != 0);
         }
 
         /// <summary>
@@ -207,16 +225,18 @@ namespace ActDiag
         private bool HasServerProtocols()
         {
             RegistryKey localMachine = Registry.LocalMachine;
-            RegistryKey subKey = localMachine.OpenSubKey(SuperSocketNetLibKeyPath);
-            ArrayList list = null;
-            try
+            using (RegistryKey subKey = localMachine.OpenSubKey(SuperSocketNetLibKeyPath))
             {
-                list = new ArrayList((string[])subKey.GetValue("ProtocolList"));
+                ArrayList list = null;
+                try
+                {
+                    list = new ArrayList((string[])subKey.GetValue("ProtocolList"));
+                }
+                catch (Exception)
+                {
+                }
+                return ((list != null) && (list.Count > 0));
             }
-            catch (Exception)
-            {
-            }
-            return ((list != null) && (list.Count > 0));
         }
 
         private void ConfigureTcpButton_Click(object sender, EventArgs e)
@@ -270,6 +290,7 @@ namespace ActDiag
             }
             finally
             {
+                process.Dispose();
                 Cursor.Current = Cursors.Default;
             }
         }
@@ -312,6 +333,7 @@ namespace ActDiag
             }
             finally
             {
+                process.Dispose();
                 Cursor.Current = Cursors.Default;
             }
         }

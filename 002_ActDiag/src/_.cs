@@ -79,8 +79,15 @@ namespace ActDiag
             sqlCommand.CommandType = CommandType.Text;
             sqlCommand.CommandText = cmdText;
             sqlConnection.Open();
-            object value = sqlCommand.ExecuteScalar();
-            sqlConnection.Close();
+            object value;
+            try
+            {
+                value = sqlCommand.ExecuteScalar();
+            }
+            finally
+            {
+                sqlConnection.Close();
+            }
             string text = value.ToString();
             int startIndex = 0;
             return new SecureString().Encrypt(SecureDES.CreateKey(text, out startIndex));
@@ -149,10 +156,14 @@ namespace ActDiag
             catch (Exception ex)
             {
                 Console.WriteLine(ex);
+                MessageBox.Show(ex.Message, "ACT!", MessageBoxButtons.OK, MessageBoxIcon.Hand);
             }
             finally
             {
-                Connection.Close();
+                if (connection != null)
+                {
+                    connection.Close();
+                }
             }
         }
 
@@ -310,10 +321,14 @@ namespace ActDiag
                     dbCollection.AddEventLogDetail(databaseName, historyId, status, text);
                 }
                 Console.WriteLine(ex);
+                MessageBox.Show(text + "\n" + ex.Message, "ACT!", MessageBoxButtons.OK, MessageBoxIcon.Hand);
             }
             finally
             {
-                Connection.Close();
+                if (connection != null)
+                {
+                    connection.Close();
+                }
             }
         }
     }

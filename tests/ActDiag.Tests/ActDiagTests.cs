@@ -103,18 +103,22 @@ namespace ActDiag.Tests
             });
         }
 
-        // The settings page reads a hide flag that is no number as "not hidden", and an empty
-        // protocol list as disabled.
+        // The settings page reads a hide flag that is no number as "not hidden", an empty
+        // protocol list as disabled, and a port with no dynamic ports value as static.
         [Fact]
         public void SettingsPageReadsOddValuesAsOff()
         {
             WithRegistry(() =>
             {
                 using (RegistryKey key = Registry.LocalMachine.CreateSubKey(SqlSettingsControl.TcpPortKeyPath))
+                {
                     key.SetValue("TcpHideFlag", "x");
+                    key.DeleteValue("TcpDynamicPorts");
+                }
                 using (RegistryKey key = Registry.LocalMachine.CreateSubKey(NetLib))
                     key.SetValue("ProtocolList", new string[0], RegistryValueKind.MultiString);
                 var page = new SqlSettingsControl(null);
+                Assert.Equal("Static", Shown(page, "label3"));
                 Assert.Equal("No", Shown(page, "label5"));
                 Assert.Equal("Disabled", Shown(page, "label6"));
             });

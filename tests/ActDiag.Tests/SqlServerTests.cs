@@ -188,6 +188,24 @@ namespace ActDiag.Tests
             }, shown);
         }
 
+        // Job 9: the time-zone fix as the menu opens it. Its connection string passes through the
+        // hidden text, so opening the form and converting end in the code's error path: both say why.
+        [Fact]
+        public void TimeZoneFixReportsWhyItConvertedNothing()
+        {
+            List<string> shown = Run("ACT7Demo", DialogResult.Yes, grid =>
+            {
+                using (Ԇ form = new Ԇ(grid.SelectedDatabaseName, grid, null))
+                {
+                    form.Show();
+                    ((Button)form.Controls["btnConvert"]).PerformClick();
+                }
+            });
+            Assert.Equal(3, shown.Count);
+            Assert.StartsWith("This will change the time zone", shown[1]);
+            Assert.Equal("Timezone Fix: 0 activities were not converted to a new time zone for \n" + shown[0], shown[2]);
+        }
+
         // Job 8: the sync dialog lists the database's sync configuration.
         [Fact]
         public void SyncDialogListsTheSyncConfiguration()
