@@ -48,10 +48,10 @@ namespace ElteRoExample
 			ToolStripMenuItem edit = new ToolStripMenuItem("Edit");
 			edit.DropDownItems.Add("Undo", null, delegate { _designer.UndoStack.Undo(); });
 			edit.DropDownItems.Add("Redo", null, delegate { _designer.UndoStack.Redo(); });
-			edit.DropDownItems.Add("Cut", null, delegate { SaveForDelete(); _designer.ClipboardHandler.Cut(); });
+			edit.DropDownItems.Add("Cut", null, delegate { _designer.ClipboardHandler.Cut(); });
 			edit.DropDownItems.Add("Copy", null, delegate { _designer.ClipboardHandler.Copy(); });
 			edit.DropDownItems.Add("Paste", null, delegate { _designer.ClipboardHandler.Paste(); });
-			edit.DropDownItems.Add("Delete", null, delegate { SaveForDelete(); _designer.ClipboardHandler.Delete(); });
+			edit.DropDownItems.Add("Delete", null, delegate { _designer.ClipboardHandler.Delete(); });
 			edit.DropDownItems.Add("New field", null, delegate { _designer.CreateFieldInfo = "Field"; });
 			menu.Items.Add(edit);
 
@@ -72,13 +72,6 @@ namespace ElteRoExample
 			f.Width = width;
 			f.Height = height;
 			return report.Sections[section].Fields.Add(f);
-		}
-
-		// the clipboard handler's Cut and Delete keep no undo state of their own
-		void SaveForDelete()
-		{
-			if (_designer.ClipboardHandler.CanCut)
-				_designer.UndoStack.SaveState();
 		}
 
 		void OnCreateField(object sender, CreateFieldEventArgs e)

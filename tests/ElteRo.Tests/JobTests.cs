@@ -228,6 +228,10 @@ namespace ElteRo.Tests
 
 				Assert.True(clip.Cut());
 				Assert.Null(d.Find("Name1"));
+				Assert.True(d.UndoStack.Undo());
+				Assert.Equal(SectionTypeEnum.Detail, d.Find("Name1").Section);
+				Assert.True(d.UndoStack.Redo());
+				Assert.Null(d.Find("Name1"));
 				d.SelectedSection = d.Sec(SectionTypeEnum.ReportFooter);
 				Assert.True(clip.Paste());
 				Assert.Equal(SectionTypeEnum.ReportFooter, d.Find("Name1").Section);
@@ -275,6 +279,11 @@ namespace ElteRo.Tests
 				Assert.True(Designer.Count(d.Shot(), empty, notWhite) > 0);
 				d.Grid.Visible = false;
 				Assert.Equal(0, Designer.Count(d.Shot(), empty, notWhite));
+
+				bool changed = false;
+				d.BackColorChanged += delegate { changed = true; };
+				d.BackColor = Color.Yellow;
+				Assert.True(changed);
 
 				d.BackColorSection = Color.Red;
 				Rectangle header = new Rectangle(300, d.SectionTop(SectionTypeEnum.Detail) - 10, 50, 5);

@@ -125,6 +125,7 @@ namespace C1.Win.ElteRo
             if (!CanCut)
                 return false;
 
+            _owner.SaveUndoState();
             _owner.DeleteSelection();
             return true;
         }
@@ -824,9 +825,8 @@ namespace C1.Win.ElteRo
                 }
             }
 
-            // A point on a header near the bottom of the section above resizes that section. The
-            // check requires _sec > 1, so the header at index 1 does not resize section 0.
-            if (_sec > 1 && _hdr)
+            // A point on a header near the bottom of the section above resizes that section.
+            if (_sec > 0 && _hdr)
             {
                 cy = SI(_sec-1)._rc.Bottom + _owner.ScrollPosition.Y;
                 if (Math.Abs(y - cy) < EDGE_TOLERANCE)

@@ -70,13 +70,11 @@ namespace C1.Win.ElteRo
 		internal void Erase() // inflate to ensure that everything gets invalidated
 		{
 			Rectangle rc = NormalizeRect(_bounds);
-			// A zero-size marquee has drawn nothing, so no repaint is forced.
-			if (rc.Width > 0 || rc.Height > 0)
-			{
-				rc.Inflate(1, 1);
-				_owner.Invalidate(rc);
-				_owner.Update();
-			}
+			// A zero-size marquee still leaves the focus rectangle that Draw inflated, so it is
+			// repainted too.
+			rc.Inflate(1, 1);
+			_owner.Invalidate(rc);
+			_owner.Update();
 		}
 		/// <summary>
 		/// Flips a negative width or height so X,Y becomes the top-left corner, because drag

@@ -410,7 +410,7 @@ namespace C1.Win.ElteRo
 		}
 
 		[System.ComponentModel.Description("Gets or sets the border style for the Section headers.")]
-		[System.ComponentModel.DefaultValue(System.Windows.Forms.Border3DStyle.SunkenInner)]
+		[System.ComponentModel.DefaultValue(System.Windows.Forms.Border3DStyle.RaisedOuter)]
 		public Border3DStyle BorderStyleSection
 		{
 			get { return _bdrSection; }
@@ -434,7 +434,7 @@ namespace C1.Win.ElteRo
 		}
 
 		[System.ComponentModel.Description("Gets or sets the color used to draw the Group information.")]
-		[System.ComponentModel.DefaultValue(typeof(Color), "ControlText")]
+		[System.ComponentModel.DefaultValue(typeof(Color), "Highlight")]
 		public Color ForeColorGroup
 		{
 			get { return _brForeGroup.Color; }
@@ -504,6 +504,7 @@ namespace C1.Win.ElteRo
 		protected override void OnBackColorChanged(EventArgs e)
 		{
 			_brBack = new SolidBrush(base.BackColor);
+			base.OnBackColorChanged(e);
 		}
 
 		[EditorBrowsable(EditorBrowsableState.Never)]
@@ -1446,13 +1447,13 @@ namespace C1.Win.ElteRo
 				g.FillRectangle(_brBack, rc);
 			else
 			{
-				Brush br = new SolidBrush(s.BackColor);
-				g.FillRectangle(br, rc);
+				using (Brush br = new SolidBrush(s.BackColor))
+					g.FillRectangle(br, rc);
 			}
 			if (!s.Visible)
 			{
-				Brush br = new HatchBrush(HatchStyle.BackwardDiagonal, _brSection.Color, Color.Transparent);
-				g.FillRectangle(br, rc);
+				using (Brush br = new HatchBrush(HatchStyle.BackwardDiagonal, _brSection.Color, Color.Transparent))
+					g.FillRectangle(br, rc);
 			}
 
 			// draw section grid
