@@ -218,6 +218,7 @@ namespace Act.Application
                         app = !openFile ? new ActApplication((IDisposable)splash) : new ActApplication((IDisposable)splash, args);
                         new ActApplicationInterop();
                         SingletonApp.Run((Form)app);
+                        exitCode = 0;
                     }
                     catch (Exception e)
                     {
@@ -339,6 +340,7 @@ namespace Act.Application
     internal sealed class SingletonApp
     {
         private static Mutex mutex;
+        private static bool owned;
 
         private SingletonApp()
         {
@@ -347,9 +349,7 @@ namespace Act.Application
         /// Run the application with the specified application context.
         public static void Run(ApplicationContext context)
         {
-            // Each check opens a new handle to the named mutex and tries to take it again. The
-            // call succeeds only in the thread that already owns the mutex, because it is
-            // reentrant for that thread.
+            // After Main's own check this answers from that check, with the one handle it took.
             if (IsFirstInstance())
             {
                 System.Windows.Forms.Application.ApplicationExit += new EventHandler(OnApplicationExit);
@@ -370,12 +370,19 @@ namespace Act.Application
         // determines whether the application is the first instance.
         public static bool IsFirstInstance()
         {
+            // A later check keeps the handle and the ownership of the first, so the mutex is
+            // taken once and released once at exit.
+            if (mutex != null)
+            {
+                return owned;
+            }
             // A named mutex without a "Global\" prefix is scoped to the session. Cross-session
             // exclusion is left to the atoms in Main.
             mutex = new Mutex(false, "ACT! Application SingletonApp Mutex");
             bool first = false;
             // Requests ownership of mutex, does not wait
             first = mutex.WaitOne(TimeSpan.Zero, false);
+            owned = first;
             return first;
         }
 
@@ -445,8 +452,10 @@ namespace Act.Application
             IntPtr hdc = User32.BeginPaint(Handle, ref paintStruct);
             try
             {
-                Graphics graphics = Graphics.FromHdc(hdc);
-                graphics.DrawImage(image, 0, 0);
+                using (Graphics graphics = Graphics.FromHdc(hdc))
+                {
+                    graphics.DrawImage(image, 0, 0);
+                }
             }
             finally
             {
